@@ -135,9 +135,6 @@ public class GlobalManager : NetworkBehaviour {
 
         player[0].GetComponent<PlayerMovement>().RpcReStart(startPositionLeft.transform.position);
         player[1].GetComponent<PlayerMovement>().RpcReStart(startPositionRight.transform.position);
-
-        RpcActivateStar(1, false);
-        RpcActivateStar(2, false);
     }
 
     [ClientRpc]

@@ -357,8 +357,7 @@ public class PlayerMovement : NetworkBehaviour
 	[Command]
 	void CmdDashAttack (int direction) {
 		transform.GetChild (2).gameObject.GetComponent<SphereCollider> ().enabled = true;
-		// The dash attack hitbox lasts shoryukenDuration; dashAttackDuration is not read here.
-		Invoke ("EndDashAttack", shoryukenDuration);
+		Invoke ("EndDashAttack", dashAttackDuration);
 	}
 	
 	void EndDashAttack () {
@@ -616,9 +615,8 @@ public class PlayerMovement : NetworkBehaviour
 		  x *= screenShakeMagnitude * damper;
 		  y *= screenShakeMagnitude * damper;
 	 
-		// The shake offsets around the origin, not the saved position; only z is kept, and the
-		// camera is put back when the loop ends.
-		Camera.main.transform.position = new Vector3(x, y, originalCamPos.z);
+		// The shake offsets around the saved position, and the camera is put back when the loop ends.
+		Camera.main.transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 			
 		yield return null;          
 	  }
