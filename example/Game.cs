@@ -224,7 +224,7 @@ public class Game
         return true;
     }
 
-    public static void Frames(int count)
+    private static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
         {
@@ -239,11 +239,12 @@ public class Game
         {
             PlayerMovement movement = players[i].GetComponent<PlayerMovement>();
             Vector3 position = players[i].transform.position;
-            Color color = players[i].transform.GetChild(1).GetComponent<SpriteRenderer>().color;
+            Transform model = players[i].transform.GetChild(1);
+            Color color = model.GetComponent<SpriteRenderer>().color;
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
                 "p{0} x={1:F2} y={2:F2} ground={3} air={4} anim={5} health={6} facing={7} color={8:0.##},{9:0.##},{10:0.##}",
                 i + 1, position.x, position.y, movement.groundState, movement.airState,
-                players[i].transform.GetChild(1).GetComponent<Animator>().state,
+                model.GetComponent<Animator>().state,
                 players[i].GetComponent<PlayerHealth>().currentHealth, movement.facing, color.r, color.g, color.b));
         }
         Vector3 camera = Camera.main.transform.position;

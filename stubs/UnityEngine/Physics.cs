@@ -37,12 +37,13 @@ namespace UnityEngine
         // Distance along a unit direction to where the ray enters the box, or infinity.
         internal float RayDistance(Vector3 origin, Vector3 direction)
         {
+            Vector3 middle = worldCenter;
             float near = 0f;
             float far = float.PositiveInfinity;
             for (int axis = 0; axis < 3; axis++)
             {
-                float low = worldCenter[axis] - size[axis] / 2f - origin[axis];
-                float high = worldCenter[axis] + size[axis] / 2f - origin[axis];
+                float low = middle[axis] - size[axis] / 2f - origin[axis];
+                float high = middle[axis] + size[axis] / 2f - origin[axis];
                 if (direction[axis] == 0f)
                 {
                     if (low > 0f || high < 0f)
