@@ -9,7 +9,9 @@ public class PlayerHealth : NetworkBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        currentHealth = totalHealth;
+        if (isServer) {
+            currentHealth = totalHealth;
+        }
     }
 	
     [Command]

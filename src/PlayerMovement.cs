@@ -469,9 +469,9 @@ public class PlayerMovement : NetworkBehaviour
 				}
 			}
 
-			// Vectors longer than 1 are kept as they are; shorter ones are scaled to unit length,
-			// so a diagonal input of (1,1) keeps speed about 1.41 times hadoukenSpeed.
-			if (direction.magnitude > 1f) {} else {direction.Normalize();}
+			// Vectors longer than 1 are scaled to unit length, so a diagonal input of (1,1) flies at
+			// hadoukenSpeed like a horizontal one.
+			if (direction.magnitude > 1f) {direction.Normalize();}
 
 			// Direction and angle are buffered because the projectile spawns after hadouPopDelay
 			// through Invoke, which takes no arguments.
