@@ -469,9 +469,9 @@ public class PlayerMovement : NetworkBehaviour
 				}
 			}
 
-			// Vectors longer than 1 are scaled to unit length, so a diagonal input of (1,1) flies at
+			// Every direction is scaled to unit length, so a diagonal input of (1,1) flies at
 			// hadoukenSpeed like a horizontal one.
-			if (direction.magnitude > 1f) {direction.Normalize();}
+			direction.Normalize();
 
 			// Direction and angle are buffered because the projectile spawns after hadouPopDelay
 			// through Invoke, which takes no arguments.
